@@ -37,6 +37,7 @@ namespace BriraTor.DataAccessLayer
             CheckDBinfo();
             GetVersion();
             GetDefaultDataVersion();
+            CheckDbVersion(DBBase);
         }
 
         /// <summary>

@@ -17,6 +17,12 @@ namespace BriraTor.DataAccessLayer.Schema
 
         private TObjectDataAccess Da { get; set; }
 
+        public DataAccess(IDataBase DBBase)
+        {
+            this.DBBase = DBBase;
+            Da = new TObjectDataAccess();
+        }
+
         public bool SaveObjects(Collection<TObject> objs,params (TField Field, Func<TObject, object> mapper)[] fieldMappings)
         {
             return SaveObjects(objs, null, fieldMappings);

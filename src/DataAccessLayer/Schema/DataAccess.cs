@@ -1,5 +1,6 @@
 using BriraTor.Data.SqlBuilder;
 using System;
+using System.Data;
 
 using System.Runtime;
 
