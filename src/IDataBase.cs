@@ -334,13 +334,13 @@ namespace BriraTor
 					}
 				}
 
-				// An exception thrown inside the loop skips this reset, leaving isLock true and
-				// making later calls return without reading.
 				isLock = false;
 				return Collections;
 			}
 			catch (DbException ex)
 			{
+				// A failed read releases the lock too, so the next read runs.
+				isLock = false;
 				utilLogs.WriterMessage("IDataBase", "GetDataReader _# SQL : " + dbCommand.CommandText + "->" + ex.Message.ToString());
 				return null;
 			}
@@ -387,11 +387,12 @@ namespace BriraTor
 					}
 				}
 
-				// Same as above: only a successful pass clears isLock.
 				isLock = false;
 			}
 			catch (DbException ex)
 			{
+				// A failed read releases the lock too, so the next read runs.
+				isLock = false;
 				utilLogs.WriterMessage("IDataBase", "GetDataReader _# SQL : " + dbCommand.CommandText + "->" + ex.Message.ToString());
 			}
 		}
@@ -657,11 +658,10 @@ namespace BriraTor
 
 			foreach(IDbDataParameter para in dbParameters)
 			{
-				// A DBNull value is not null here, so it is quoted as its string form rather than
-				// written as null.
+				// A null or DBNull value is written as null.
 				string value = "null";
 
-				if(para.Value != null)
+				if(para.Value != null && para.Value != DBNull.Value)
 				{
 					value = "'" + ParentSys.ToString(para.Value).Replace("'", "''") + "'";
 				}
@@ -700,9 +700,9 @@ namespace BriraTor
 				// started over it.
 				if (dbTransaction == null || dbTransaction.Connection == null)
 				{
-					// The command only picks this up in the methods that copy dbTransaction onto
-					// dbCommand before executing.
+					// The command is shared, so every later call runs inside the transaction.
 					dbTransaction = dbConnection.BeginTransaction(IsolationLevel.ReadCommitted);
+					dbCommand.Transaction = dbTransaction;
 					return true;
 				}
 				else

@@ -181,5 +181,18 @@ namespace BriraTor.Tests
             Assert.Null(Items.GetObject(Stint(ItemField.Id, 3)));
             Assert.Equal("lime", Items.GetObject(Stint(ItemField.Id, 4)).Name);
         }
+
+        [Fact]
+        public void SaveObjectsReportsEachItemsOwnResult()
+        {
+            using TSQLite32 DBBase = TestDb.WithItems();
+            using var Items = new DataAccess<ItemDataAccess, TStint<ItemField>, ItemField, Item>(DBBase);
+            Items.InserObject(NewItem(1, "apple", 1));
+            List<(int, bool)> Reported = new List<(int, bool)>();
+            // Keyed by name, the first item is inserted again under a taken Id and fails.
+            Collection<Item> List = new Collection<Item> { NewItem(1, "plum", 1), NewItem(2, "pear", 2) };
+            Assert.False(Items.SaveObjects(List, (item, ok) => { Reported.Add((item.Id, ok)); return true; }, (ItemField.Name, item => item.Name)));
+            Assert.Equal(new[] { (1, false), (2, true) }, Reported);
+        }
     }
 }

@@ -142,6 +142,24 @@ namespace BriraTor.Tests
             Assert.Equal(new[] { "a", "b", "c" }, Processed);
         }
 
+        [Fact]
+        public void AFailedReadLeavesTheNextReadWorking()
+        {
+            using TSQLite32 DBBase = TestDb.WithItems();
+            IDataBase.ExtractFromReader Extract = Reader => new[] { Reader.Read() };
+            bool Filled = false;
+            IDataBase.FillObjectFromReader Fill = (Reader, Context) => Filled = Reader.Read();
+            DBBase.SelectText = "select * from Missing";
+            Assert.Null(DBBase.GetDataReader(Extract));
+            DBBase.SelectText = "select 1";
+            DBBase.GetDataReader(Fill, null);
+            Assert.True(Filled);
+            DBBase.SelectText = "select * from Missing";
+            DBBase.GetDataReader(Fill, null);
+            DBBase.SelectText = "select 1";
+            Assert.Equal(new[] { true }, DBBase.GetDataReader(Extract));
+        }
+
         // Job 4
         [Fact]
         public void TransactionsRollBackAndCommit()
@@ -161,6 +179,21 @@ namespace BriraTor.Tests
             Assert.Equal(1, Count(DBBase));
         }
 
+        [Fact]
+        public void EveryCallAfterBeginTransactionRunsInsideIt()
+        {
+            using TSQLite32 DBBase = TestDb.WithItems();
+            DBBase.BeginTransaction();
+            DBBase.SelectText = "select Name from Item";
+            Assert.Empty(DBBase.ExecuteQuery().Rows);
+            Assert.NotNull(DBBase.ExecuteQueryNonData());
+            int Rows = 0;
+            DBBase.GetDataReader(new IDataBase.ProcessLogicFromReader((Reader, Context) => { while (Reader.Read()) Rows++; }), null);
+            Insert(DBBase, 1, "a");
+            DBBase.Rollback();
+            Assert.Equal(0, Count(DBBase));
+        }
+
         // Job 5
         [Fact]
         public void ReplaceCommandParamTextSplicesQuotedValues()
@@ -174,6 +207,16 @@ namespace BriraTor.Tests
             DBBase.SetParameter("@Note", DbType.String, null);
             Assert.Equal("select count(*) from Item where Name = 'O''Brien' and (Id = '1' or Note = null )", DBBase.SelectText);
             Assert.Equal(1L, DBBase.ExecuteScalar());
+        }
+
+        [Fact]
+        public void ReplaceCommandParamTextWritesDBNullAsNull()
+        {
+            using TSQLite32 DBBase = TestDb.WithItems();
+            DBBase.ReplaceCommandParamText = true;
+            DBBase.SelectText = "select count(*) from Item where Note is @Note ";
+            DBBase.SetParameter("@Note", DbType.String, DBNull.Value);
+            Assert.Equal("select count(*) from Item where Note is null ", DBBase.SelectText);
         }
     }
 }

@@ -62,5 +62,14 @@ namespace BriraTor.Tests
             using UpgradingStore Store = new UpgradingStore(DBBase);
             Assert.Equal(new[] { "DEFAULTDATA=7", "Version=2" }, InfoRows(DBBase));
         }
+
+        [Fact]
+        public void EachUpgradeSetsItsOwnVersion()
+        {
+            using TSQLite32 DBBase = new TSQLite32(TestDb.NewPath());
+            new ItemStore(DBBase).Dispose();
+            using UpgradingStore Store = new UpgradingStore(DBBase);
+            Assert.Equal(("2", "7"), Store.Versions);
+        }
     }
 }

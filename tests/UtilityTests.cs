@@ -65,6 +65,13 @@ namespace BriraTor.Tests
             Assert.Equal((0, 1, 1), (Day.LeapMonth, Day.LunisolarMonth, Day.LunisolarDay));
         }
 
+        [Fact]
+        public void ADayInALeapMonthGetsTheNumberOfTheMonthBeforeIt()
+        {
+            utilLunisolarDate Day = utilLunisolarDate.GetTaiwanLunisolar(new DateTime(2023, 4, 1));
+            Assert.Equal((2, 11), (Day.LunisolarMonth, Day.LunisolarDay));
+        }
+
         // Job 16
         [Fact]
         public void WritesAMessageToADatedLogFile()

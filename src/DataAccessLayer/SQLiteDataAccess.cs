@@ -101,9 +101,9 @@ namespace BriraTor.DataAccessLayer
 
             if (DBBase.ExecuteNonQuery() > 0)
             {
-                // DataBaseVersion is set even when InfoName is "DEFAULTDATA", so saving the
-                // default-data version also changes this property.
-                DataBaseVersion = InfoValue;
+                // Only the property of the saved name takes the new value.
+                if (InfoName == "Version") DataBaseVersion = InfoValue;
+                else if (InfoName == "DEFAULTDATA") DataDefaultVersion = InfoValue;
             }
             else
             {
@@ -117,7 +117,8 @@ namespace BriraTor.DataAccessLayer
 
                 if (DBBase.ExecuteNonQuery() > 0)
                 {
-                    DataBaseVersion = InfoValue;
+                    if (InfoName == "Version") DataBaseVersion = InfoValue;
+                    else if (InfoName == "DEFAULTDATA") DataDefaultVersion = InfoValue;
                 }
             }
         }

@@ -74,10 +74,10 @@ namespace BriraTor.UtilityLayer
 			TaiwanLun.Hour = BCDateTime.Hour;
 			TaiwanLun.Minute = BCDateTime.Minute;
 
-			// After a leap month the calendar numbers months 1 to 13; subtracting one gives the
-			// traditional month number, e.g. month 8 after leap 6 becomes 7. The leap month itself
-			// keeps its raw number, equal to the ordinary month before it plus one.
-			if (TaiwanLun.LeapMonth > 0 && TaiwanLun.LeapMonth < TaiwanLun.LunisolarMonth)
+			// In a year with a leap month the calendar numbers months 1 to 13; subtracting one from
+			// the leap month and the months after it gives the traditional month number, e.g. leap
+			// month 7 (the leap sixth month) becomes 6 and month 8 becomes 7.
+			if (TaiwanLun.LeapMonth > 0 && TaiwanLun.LeapMonth <= TaiwanLun.LunisolarMonth)
 			{
 				TaiwanLun.LunisolarMonth--;
 			}

@@ -51,11 +51,12 @@ namespace BriraTor.DataAccessLayer.Schema
                 }
                 // The result accumulates with &=, so one failure makes the final result false but
                 // does not stop the loop.
-                ret &= Da.SaveObject(item, strint, DBBase);
+                var itemRet = Da.SaveObject(item, strint, DBBase);
+                ret &= itemRet;
 
-                // The callback receives the running result, not only this item's result, and what
-                // it returns is also folded into the result.
-                savedCallback(item, ret);
+                // The callback receives this item's own result, and what it returns is also folded
+                // into the result.
+                savedCallback(item, itemRet);
             }
            
             return ret;
