@@ -79,6 +79,18 @@ namespace BriraTor.Tests
             Assert.Equal(-1, DBBase.ExecuteNonQuery());
         }
 
+        [Fact]
+        public void ConnectsByServerCatalogUserAndPasswordOverTls()
+        {
+            using TMSDataBase Encrypted = new TMSDataBase("localhost," + Server.Port, "Shop", "sa", "any");
+            Encrypted.UpDateText = "insert into Item(Id, Name) values(@Id, @Name)";
+            Encrypted.SetParameter("@Id", DbType.Int32, 7);
+            Encrypted.SetParameter("@Name", DbType.String, "plum");
+            Assert.Equal(1, Encrypted.ExecuteNonQuery());
+            Encrypted.SelectText = "select Name from Item";
+            Assert.Equal("plum", Encrypted.ExecuteQuery().Rows[0]["Name"]);
+        }
+
         // Job 6
         [Fact]
         public void ListsTheTables()

@@ -1,6 +1,9 @@
 using System.Globalization;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Numerics;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
@@ -23,9 +26,16 @@ namespace SqlServerStandIn
 
         private static long LastTransactionId;
 
+        /// <summary>
+        /// The stand-in's own certificate for localhost, beside the program.
+        /// </summary>
+        private static readonly Lazy<X509Certificate2> Certificate = new Lazy<X509Certificate2>(() => X509Certificate2.CreateFromPemFile(
+            Path.Combine(AppContext.BaseDirectory, "localhost.crt"), Path.Combine(AppContext.BaseDirectory, "localhost.key")));
+
         private readonly TcpClient Client;
         private readonly SqliteConnection Database;
-        private readonly Stream Stream;
+        private Stream Stream;
+        private bool StartTls;
         private string Catalog = "master";
         private bool FormatOnly;
         private long TransactionId;
@@ -58,6 +68,17 @@ namespace SqlServerStandIn
                         }
                     }
                     Send(Reply);
+                    if (StartTls)
+                    {
+                        // TDS 7.4 carries the TLS handshake inside PRELOGIN packets, then runs
+                        // the whole connection over TLS.
+                        PreLoginFraming Framing = new PreLoginFraming(Stream);
+                        SslStream Tls = new SslStream(Framing);
+                        Tls.AuthenticateAsServer(new SslServerAuthenticationOptions { ServerCertificate = Certificate.Value, EnabledSslProtocols = SslProtocols.Tls12 });
+                        Framing.Handshaking = false;
+                        Stream = Tls;
+                        StartTls = false;
+                    }
                 }
             }
             catch (Exception)
@@ -80,7 +101,7 @@ namespace SqlServerStandIn
             switch (Type)
             {
                 case 0x12:
-                    PreLogin(Reply);
+                    PreLogin(Payload, Reply);
                     break;
                 case 0x10:
                     Login(Payload, Reply);
@@ -133,30 +154,43 @@ namespace SqlServerStandIn
         /// </summary>
         private void Send(TdsWriter Reply)
         {
-            byte[] Data = Reply.Buffer.ToArray();
+            WritePackets(Stream, 0x04, Reply.Buffer.ToArray());
+            Stream.Flush();
+        }
+
+        /// <summary>
+        /// One message of this type as packets, the last marked end of message.
+        /// </summary>
+        public static void WritePackets(Stream Target, byte Type, ReadOnlySpan<byte> Data)
+        {
             int Offset = 0;
             do
             {
                 int Length = Math.Min(PacketSize - 8, Data.Length - Offset);
                 byte[] Packet = new byte[Length + 8];
-                Packet[0] = 0x04;
+                Packet[0] = Type;
                 Packet[1] = (byte)(Offset + Length == Data.Length ? 0x01 : 0x00);
                 Packet[2] = (byte)((Length + 8) >> 8);
                 Packet[3] = (byte)(Length + 8);
                 Packet[6] = 1;
-                Array.Copy(Data, Offset, Packet, 8, Length);
-                Stream.Write(Packet);
+                Data.Slice(Offset, Length).CopyTo(Packet.AsSpan(8));
+                Target.Write(Packet);
                 Offset += Length;
             } while (Offset < Data.Length);
-            Stream.Flush();
         }
 
         /// <summary>
-        /// Answers version 16.0, no encryption, and no MARS.
+        /// Answers version 16.0 and no MARS; encryption on when the client asks for it (ON or
+        /// REQ), else none.
         /// </summary>
-        private void PreLogin(TdsWriter Reply)
+        private void PreLogin(byte[] Payload, TdsWriter Reply)
         {
-            byte[][] Options = { new byte[] { 16, 0, 0x07, 0xD0, 0, 0 }, new byte[] { 0x02 }, new byte[] { 0 }, new byte[] { 0 } };
+            for (int Pos = 0; Payload[Pos] != 0xFF; Pos += 5)
+            {
+                if (Payload[Pos] == 0x01)
+                    StartTls = Payload[Payload[Pos + 1] << 8 | Payload[Pos + 2]] is 0x01 or 0x03;
+            }
+            byte[][] Options = { new byte[] { 16, 0, 0x07, 0xD0, 0, 0 }, new byte[] { (byte)(StartTls ? 0x01 : 0x02) }, new byte[] { 0 }, new byte[] { 0 } };
             byte[] Tokens = { 0x00, 0x01, 0x02, 0x04 };
             int Offset = Options.Length * 5 + 1;
             for (int i = 0; i < Options.Length; i++)
