@@ -1,5 +1,9 @@
 using BriraTor;
 using BriraTor.Example;
+using Xunit;
+
+// utilLogs opens the day's log file for each message, so two tests logging at once could collide.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace BriraTor.Tests
 {
