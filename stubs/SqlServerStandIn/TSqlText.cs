@@ -1,3 +1,4 @@
+// Part of the SQL Server stand-in (see TdsServer.cs), for machines without SQL Server: not the real server.
 using System.Text;
 using System.Text.RegularExpressions;
 

@@ -1,3 +1,4 @@
+// Part of the SQL Server stand-in (see TdsServer.cs), for machines without SQL Server: not the real server.
 using System.Globalization;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -18,7 +19,7 @@ namespace SqlServerStandIn
         private const int PacketSize = 4096;
 
         /// <summary>
-        /// Latin1_General_CI_AS, as LCID and flags, then sort id.
+        /// SQL_Latin1_General_CP1_CI_AS: LCID 1033 with its flags, then sort id 52.
         /// </summary>
         private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
