@@ -189,6 +189,7 @@ namespace BriraTor.Tests
             Assert.NotNull(DBBase.ExecuteQueryNonData());
             int Rows = 0;
             DBBase.GetDataReader(new IDataBase.ProcessLogicFromReader((Reader, Context) => { while (Reader.Read()) Rows++; }), null);
+            Assert.Equal(0, Rows);
             Insert(DBBase, 1, "a");
             DBBase.Rollback();
             Assert.Equal(0, Count(DBBase));
