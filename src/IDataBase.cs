@@ -666,12 +666,14 @@ namespace BriraTor
 					value = "'" + ParentSys.ToString(para.Value).Replace("'", "''") + "'";
 				}
 
-				// Names are replaced only when followed by ")", "," or space, so a parameter at
-				// the very end of the text is left unreplaced, and a name that prefixes another
-				// (e.g. @a and @ab) can only match at those boundaries.
+				// Names are replaced only when followed by ")", "," or space, or at the very end of
+				// the text, so a name that prefixes another (e.g. @a and @ab) can only match at
+				// those boundaries.
 				_CommandText = _CommandText.Replace(para.ParameterName +")", value +")");
 				_CommandText = _CommandText.Replace(para.ParameterName +",", value +",");
 				_CommandText = _CommandText.Replace(para.ParameterName +" ", value +" ");
+				if (_CommandText.EndsWith(para.ParameterName))
+					_CommandText = _CommandText.Substring(0, _CommandText.Length - para.ParameterName.Length) + value;
 			}
 
 			return _CommandText;

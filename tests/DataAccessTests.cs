@@ -156,6 +156,13 @@ namespace BriraTor.Tests
             Assert.Equal(new[] { 1, 3 }, Ids(Like));
             Like.AddStint(ItemField.Flags, 4, StintType.Contain);
             Assert.Equal(new[] { 1 }, Ids(Like));
+
+            // After a removal, a new condition still gets a parameter of its own.
+            TStint<ItemField> Removed = Stint(ItemField.Name, "fig");
+            Removed.AddStint(ItemField.Name, "Apple", StintType.Not);
+            Removed[ItemField.Name, StintType.Equal] = null;
+            Removed.AddStintLike("e", ItemField.Name);
+            Assert.Equal(new[] { 3 }, Ids(Removed));
         }
 
         // Job 11

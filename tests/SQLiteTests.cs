@@ -208,6 +208,12 @@ namespace BriraTor.Tests
             DBBase.SetParameter("@Note", DbType.String, null);
             Assert.Equal("select count(*) from Item where Name = 'O''Brien' and (Id = '1' or Note = null )", DBBase.SelectText);
             Assert.Equal(1L, DBBase.ExecuteScalar());
+
+            // A name at the very end of the text is spliced too, and not inside a longer name.
+            DBBase.SelectText = "select count(*) from Item where Note = @N or Name = @Name";
+            DBBase.SetParameter("@N", DbType.String, "x");
+            DBBase.SetParameter("@Name", DbType.String, "O'Brien");
+            Assert.Equal("select count(*) from Item where Note = 'x' or Name = 'O''Brien'", DBBase.SelectText);
         }
 
         [Fact]

@@ -55,9 +55,8 @@ namespace BriraTor.DataAccessLayer
 
         public void AddStintLike(object value, params E[] Fields)
         {
-            // The ID comes from the current count, so after a removal it can repeat an ID already
-            // in the list.
-            string StintID = "Stint" + Count.ToString();
+            // The ID comes from the current count, moved on past any ID already in the list.
+            string StintID = FreeStintID("Stint" + Count.ToString());
 
             List.Add(new TStintValue<E>(StintID, value, Fields));
         }
@@ -83,17 +82,22 @@ namespace BriraTor.DataAccessLayer
             {
                 // The enum member name is the ID, which makes parameter names readable; on a clash
                 // it falls back to "Stint" plus the count.
-                string StintID = Enum.GetName(typeof(E), Field);
-                foreach (object item in List)
-                {
-                    if (((TStintValue<E>)item).StintID == StintID)
-                        StintID = "Stint" + Count.ToString();
-                }
+                string StintID = FreeStintID(Enum.GetName(typeof(E), Field));
                 List.Add(new TStintValue<E>(StintID, Field, stinttype, value, DataType, ignorecase));
             }
             else
                 StintVal.SValue = value;
 
+        }
+
+        /// <summary>
+        /// The wanted ID, or else the first "Stint" plus a number from the count on, that no condition in the list holds.
+        /// </summary>
+        private string FreeStintID(string StintID)
+        {
+            for (int n = Count; List.Cast<TStintValue<E>>().Any(item => item.StintID == StintID); n++)
+                StintID = "Stint" + n.ToString();
+            return StintID;
         }
 
         public bool HasStint(E Field, StintType SType = StintType.Equal)
