@@ -77,6 +77,22 @@ namespace BriraTor.Tests
 
             DBBase.UpDateText = "delete from Missing";
             Assert.Equal(-1, DBBase.ExecuteNonQuery());
+            // A failed read leaves the next reads their rows.
+            DBBase.SelectText = "select * from Missing";
+            Assert.Null(DBBase.ExecuteQuery());
+            Assert.Equal(2, Count());
+        }
+
+        // Job 2 on SQL Server
+        [Fact]
+        public void OutputParametersGetTheValuesTheSqlSets()
+        {
+            Insert(1, "apple");
+            Insert(2, "pear");
+            DBBase.UpDateText = "set @Total = (select count(*) from Item); select @Total = @Total * 10 + Id from Item where Id = 1";
+            DBBase.SetOutParameter("@Total", DbType.Int32);
+            DBBase.ExecuteNonQuery();
+            Assert.Equal(21, DBBase.GetParameter("@Total"));
         }
 
         [Fact]

@@ -57,6 +57,9 @@ namespace SqlServerStandIn
                     TdsWriter Reply = new TdsWriter();
                     lock (Database)
                     {
+                        // FMTONLY holds only until the request that set it ends: SqlClient sends
+                        // the ON and the OFF in one request, and a failed statement skips the OFF.
+                        bool WasFormatOnly = FormatOnly;
                         try
                         {
                             Answer(Type, Payload, Reply);
@@ -67,6 +70,7 @@ namespace SqlServerStandIn
                             Reply.Error(50000, ex.Message);
                             Reply.Done(0xFD, 0x02, 0, 0);
                         }
+                        FormatOnly = WasFormatOnly;
                     }
                     Send(Reply);
                     if (StartTls)
@@ -227,7 +231,7 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// A remote procedure call: sp_executesql, whose first parameter is the SQL text and second
-        /// the parameters' declarations.
+        /// the parameters' declarations. Each by-reference parameter is answered with its value.
         /// </summary>
         private void Rpc(byte[] Payload, TdsWriter Reply)
         {
@@ -239,21 +243,34 @@ namespace SqlServerStandIn
             Pos += (NameLength == 0xFFFF ? 4 : 2 + NameLength * 2) + 2;
 
             List<SqliteParameter> Parameters = new List<SqliteParameter>();
+            List<(int Ordinal, byte[] TypeInfo)> ByReference = new List<(int, byte[])>();
             while (Pos < Payload.Length)
             {
                 string Name = Encoding.Unicode.GetString(Payload, Pos + 1, Payload[Pos] * 2);
-                Pos += 2 + Payload[Pos] * 2;
+                Pos += 1 + Payload[Pos] * 2;
+                if ((Payload[Pos++] & 0x01) != 0)
+                    ByReference.Add((Parameters.Count, Payload[Pos..(Pos + Payload[Pos] switch { 0x6A or 0x6C => 4, 0xE7 or 0xEF => 8, 0xA5 or 0xAD => 3, _ => 2 })]));
                 Parameters.Add(new SqliteParameter(Name, ReadValue(Payload, ref Pos) ?? DBNull.Value));
             }
             if (!Procedure.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase) || Parameters.Count == 0)
                 throw new NotSupportedException("Could not find stored procedure '" + Procedure + "'.");
 
-            // SET options inside the procedure hold only until it ends, as on SQL Server.
-            bool WasFormatOnly = FormatOnly;
             bool Ok = Execute((string)Parameters[0].Value, Parameters.Skip(2).ToList(), Reply, 0xFF);
-            FormatOnly = WasFormatOnly;
             Reply.Byte(0x79);
             Reply.Int(Ok ? 0 : 1);
+            // RETURNVALUE tokens in the call's order, the large (max) ones last.
+            foreach ((int Ordinal, byte[] TypeInfo) in ByReference.OrderBy(p => p.TypeInfo is [0xE7 or 0xEF or 0xA5 or 0xAD, 0xFF, 0xFF, ..]))
+            {
+                Reply.Byte(0xAC);
+                Reply.UShort(Ordinal);
+                Reply.BVarChar(Parameters[Ordinal].ParameterName);
+                Reply.Byte(0x01);
+                Reply.Int(0);
+                Reply.UShort(0x0009);
+                Reply.Bytes(TypeInfo);
+                bool Variable = TypeInfo[0] is 0xE7 or 0xEF or 0xA5 or 0xAD;
+                WriteValue(Reply, TypeInfo[0], Variable ? BitConverter.ToUInt16(TypeInfo, 1) : TypeInfo[1], Parameters[Ordinal].Value, TypeInfo[0] == 0x6A ? TypeInfo[3] : 10);
+            }
             Reply.Done(0xFE, Ok ? 0 : 0x02, 0xE0, 0);
         }
 
@@ -378,6 +395,8 @@ namespace SqlServerStandIn
         /// <summary>
         /// Runs a batch's statements on SQLite, each answered with its result and a done token,
         /// up to the first that fails, which is answered with an error. False when one failed.
+        /// SET @name = expression and SELECT @name = expression [FROM ...] give the parameter of
+        /// that name the value of the last row, for the statements after them.
         /// </summary>
         private bool Execute(string Batch, List<SqliteParameter> Parameters, TdsWriter Reply, int DoneToken)
         {
@@ -386,19 +405,28 @@ namespace SqlServerStandIn
                 Match Set = Regex.Match(Statement, @"^SET\s+FMTONLY\s+(ON|OFF)$", RegexOptions.IgnoreCase);
                 if (Set.Success)
                     FormatOnly = Set.Groups[1].Value.Equals("ON", StringComparison.OrdinalIgnoreCase);
-                if (Statement.StartsWith("SET ", StringComparison.OrdinalIgnoreCase))
+                Match Assign = Regex.Match(Statement, @"^(?:SET|SELECT)\s+(@\w+)\s*=\s*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                if (Statement.StartsWith("SET ", StringComparison.OrdinalIgnoreCase) && !Assign.Success)
                     continue;
                 string Verb = Regex.Match(Statement, @"^\w+").Value.ToLowerInvariant();
-                if (FormatOnly && Verb != "select")
+                if (FormatOnly && (Verb != "select" || Assign.Success))
                     continue;
                 try
                 {
+                    SqliteParameter? Variable = Assign.Success ? Parameters.Find(p => p.ParameterName.Equals(Assign.Groups[1].Value, StringComparison.OrdinalIgnoreCase))
+                        ?? throw new SqliteException("Must declare the scalar variable \"" + Assign.Groups[1].Value + "\".", 1) : null;
                     using SqliteCommand Command = Database.CreateCommand();
-                    Command.CommandText = TSqlText.Translate(Statement, Catalog);
+                    Command.CommandText = TSqlText.Translate(Assign.Success ? "SELECT " + Assign.Groups[2].Value : Statement, Catalog);
                     foreach (SqliteParameter Parameter in Parameters)
                         Command.Parameters.Add(new SqliteParameter(Parameter.ParameterName, Parameter.Value));
                     using SqliteDataReader Reader = Command.ExecuteReader();
-                    if (Reader.FieldCount > 0)
+                    if (Variable != null)
+                    {
+                        while (Reader.Read())
+                            Variable.Value = Reader.GetValue(0);
+                        Reply.Done(DoneToken, 0x01, 0, 0);
+                    }
+                    else if (Reader.FieldCount > 0)
                     {
                         Reply.Done(DoneToken, 0x11, 0xC1, WriteResult(Reader, Reply));
                     }
@@ -477,18 +505,24 @@ namespace SqlServerStandIn
             return Sample switch { long => (0x26, 8), double => (0x6D, 8), byte[] => (0xA5, 0xFFFF), _ => (0xE7, 0xFFFF) };
         }
 
-        private static void WriteValue(TdsWriter Reply, byte Type, int Size, object Value)
+        /// <summary>
+        /// A value of this type: text and binary as PLP when their size is max (0xFFFF), else
+        /// with a two-byte length; a decimal with this scale.
+        /// </summary>
+        private static void WriteValue(TdsWriter Reply, byte Type, int Size, object Value, int Scale = 10)
         {
             bool Null = Value is DBNull;
             CultureInfo Invariant = CultureInfo.InvariantCulture;
-            if (Type == 0xE7)
+            if (Type is 0xE7 or 0xEF or 0xA5 or 0xAD)
             {
-                Reply.Plp(Null ? null : Encoding.Unicode.GetBytes(Convert.ToString(Value, Invariant)));
-                return;
-            }
-            if (Type == 0xA5)
-            {
-                Reply.Plp(Null ? null : Value as byte[] ?? Encoding.UTF8.GetBytes(Convert.ToString(Value, Invariant)));
+                byte[]? Data = Null ? null : Type is 0xE7 or 0xEF ? Encoding.Unicode.GetBytes(Convert.ToString(Value, Invariant)) : Value as byte[] ?? Encoding.UTF8.GetBytes(Convert.ToString(Value, Invariant));
+                if (Size == 0xFFFF)
+                    Reply.Plp(Data);
+                else
+                {
+                    Reply.UShort(Data?.Length ?? 0xFFFF);
+                    Reply.Bytes(Data ?? Array.Empty<byte>());
+                }
                 return;
             }
             Reply.Byte(Null ? 0 : Size);
@@ -503,7 +537,7 @@ namespace SqlServerStandIn
                     Reply.Byte(Convert.ToInt64(Value, Invariant) != 0 ? 1 : 0);
                     break;
                 case 0x6D:
-                    Reply.Bytes(BitConverter.GetBytes(Convert.ToDouble(Value, Invariant)));
+                    Reply.Bytes(Size == 4 ? BitConverter.GetBytes(Convert.ToSingle(Value, Invariant)) : BitConverter.GetBytes(Convert.ToDouble(Value, Invariant)));
                     break;
                 case 0x6F:
                     DateTime Date = Convert.ToDateTime(Value, Invariant);
@@ -511,9 +545,9 @@ namespace SqlServerStandIn
                     Reply.Int((long)Math.Round(Date.TimeOfDay.Ticks * 300.0 / TimeSpan.TicksPerSecond));
                     break;
                 case 0x6A:
-                    decimal Number = Math.Round(Convert.ToDecimal(Value, Invariant), 10);
-                    byte[] Magnitude = new byte[16];
-                    new BigInteger(Math.Abs(Number) * 10000000000m).TryWriteBytes(Magnitude, out _, isUnsigned: true);
+                    decimal Number = Math.Round(Convert.ToDecimal(Value, Invariant), Scale);
+                    byte[] Magnitude = new byte[Size - 1];
+                    new BigInteger(Math.Abs(Number) * (decimal)BigInteger.Pow(10, Scale)).TryWriteBytes(Magnitude, out _, isUnsigned: true);
                     Reply.Byte(Number >= 0 ? 1 : 0);
                     Reply.Bytes(Magnitude);
                     break;
