@@ -4,6 +4,7 @@ namespace BriraTor
 	using System.Collections;
 	using System.Data.Common;
 	using System.Data;
+	using System.Text.RegularExpressions;
 
 	using BriraTor.UtilityLayer;
 
@@ -588,6 +589,7 @@ namespace BriraTor
 			if (index < 0)
 			{
 				para = CreateParameter(ParameterName, DataType);
+				para.Direction = Direction;
 				index = dbParameters.Add(para);
 			}
 			else
@@ -595,7 +597,8 @@ namespace BriraTor
 				para = dbParameters[index];
 			}
 
-			// Direction is OR-ed in, so setting Input then Output on one name gives InputOutput.
+			// A new parameter takes Direction as it is; on an existing one it is OR-ed in, so setting
+			// Input then Output on one name gives InputOutput.
 			para.Direction |= Direction;
 			return para;
 		}
@@ -655,6 +658,7 @@ namespace BriraTor
 		public string ReplaceParamValue(string CommandText)
 		{
 			string _CommandText = CommandText;
+			Dictionary<string, string> values = new Dictionary<string, string>();
 
 			foreach(IDbDataParameter para in dbParameters)
 			{
@@ -666,14 +670,15 @@ namespace BriraTor
 					value = "'" + ParentSys.ToString(para.Value).Replace("'", "''") + "'";
 				}
 
-				// Names are replaced only when followed by ")", "," or space, or at the very end of
-				// the text, so a name that prefixes another (e.g. @a and @ab) can only match at
-				// those boundaries.
-				_CommandText = _CommandText.Replace(para.ParameterName +")", value +")");
-				_CommandText = _CommandText.Replace(para.ParameterName +",", value +",");
-				_CommandText = _CommandText.Replace(para.ParameterName +" ", value +" ");
-				if (_CommandText.EndsWith(para.ParameterName))
-					_CommandText = _CommandText.Substring(0, _CommandText.Length - para.ParameterName.Length) + value;
+				values[para.ParameterName] = value;
+			}
+
+			// Names are replaced in one pass over the given text, so a spliced value is never searched
+			// again, and only when followed by ")", "," or white space, or at the very end of the text,
+			// so a name that prefixes another (e.g. @a and @ab) can only match at those boundaries.
+			if (values.Count > 0)
+			{
+				_CommandText = Regex.Replace(_CommandText, "(?:" + string.Join("|", values.Keys.Select(Regex.Escape)) + ")(?=[),\\s]|\\z)", match => values[match.Value]);
 			}
 
 			return _CommandText;

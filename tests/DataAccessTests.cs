@@ -57,7 +57,7 @@ namespace BriraTor.Tests
             Assert.Equal(new[]
             {
                 "select distinct A from T where (K = @old_K) and (A > 1) group by A order by A",
-                "select count(*) from (select A from T where (A > 1) group by A) QueryCount",
+                "select count(*) from (select A from T where (K = @old_K) and (A > 1) group by A) QueryCount",
                 "insert into T(A,B)values(@A,@B)",
                 "update T set A = @A,B = @B where (K = @old_K)",
                 "Delete from T where (K = @old_K)",

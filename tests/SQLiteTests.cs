@@ -214,6 +214,13 @@ namespace BriraTor.Tests
             DBBase.SetParameter("@N", DbType.String, "x");
             DBBase.SetParameter("@Name", DbType.String, "O'Brien");
             Assert.Equal("select count(*) from Item where Note = 'x' or Name = 'O''Brien'", DBBase.SelectText);
+
+            // A value that holds another parameter's name is not searched again.
+            DBBase.SelectText = "select count(*) from Item where Name = @A or Name = @B";
+            DBBase.SetParameter("@A", DbType.String, "x @B y");
+            DBBase.SetParameter("@B", DbType.String, "O'Brien");
+            Assert.Equal("select count(*) from Item where Name = 'x @B y' or Name = 'O''Brien'", DBBase.SelectText);
+            Assert.Equal(1L, DBBase.ExecuteScalar());
         }
 
         [Fact]

@@ -243,10 +243,11 @@ namespace BriraTor.Data.SqlBuilder
                 string Field_Str = "*";
                 if (Fields.Length > 0) Field_Str = string.Join(",", Fields);
 
+                // The key fields and the conditions, as the select query has them.
                 string Cond_Str = "";
-                if (Conds.Length > 0)
+                if (Keys.Length > 0 || Conds.Length > 0)
                 {
-                    Cond_Str = " where (" + string.Join(") and (", Conds) + ")";
+                    Cond_Str = " " + GetWHEREString();
 
                 }
                 string SqlText = "select {1} from {0}{2}";
