@@ -94,6 +94,14 @@ namespace BriraTor.Tests
             Assert.Null(Stints[ItemField.Name, StintType.Equal]);
             Stints.EmptyStint();
             Assert.Empty(Stints);
+
+            // After a removal, a further condition type on a field still gets an ID no other holds.
+            Stints.AddStint(ItemField.Name, "a");
+            Stints.AddStint(ItemField.Flags, 1);
+            Stints.AddStint(ItemField.Name, "b", StintType.Not);
+            Stints[ItemField.Flags, StintType.Equal] = null;
+            Stints.AddStint(ItemField.Name, "c", StintType.Less);
+            Assert.Equal(new[] { "Name", "Stint2", "Stint3" }, Stints.Cast<TStintValue<ItemField>>().Select(Value => Value.StintID));
         }
 
         // Job 10
