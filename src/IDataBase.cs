@@ -678,7 +678,8 @@ namespace BriraTor
 			// so a name that prefixes another (e.g. @a and @ab) can only match at those boundaries.
 			if (values.Count > 0)
 			{
-				_CommandText = Regex.Replace(_CommandText, "(?:" + string.Join("|", values.Keys.Select(Regex.Escape)) + ")(?=[),\\s]|\\z)", match => values[match.Value]);
+				string names = string.Join("|", values.Keys.Select(Regex.Escape));
+				_CommandText = Regex.Replace(_CommandText, "(?:" + names + ")(?=[),\\s]|\\z)", match => values[match.Value]);
 			}
 
 			return _CommandText;

@@ -81,7 +81,7 @@ namespace BriraTor.DataAccessLayer
             if (StintVal == null)
             {
                 // The enum member name is the ID, which makes parameter names readable; on a clash
-                // it falls back to "Stint" plus the count.
+                // it falls back to "Stint" plus a number that no other condition holds.
                 string StintID = FreeStintID(Enum.GetName(typeof(E), Field));
                 List.Add(new TStintValue<E>(StintID, Field, stinttype, value, DataType, ignorecase));
             }
@@ -91,7 +91,8 @@ namespace BriraTor.DataAccessLayer
         }
 
         /// <summary>
-        /// The wanted ID, or else the first "Stint" plus a number from the count on, that no condition in the list holds.
+        /// The wanted ID, or else the first "Stint" plus a number from the count on, that no
+        /// condition in the list holds.
         /// </summary>
         private string FreeStintID(string StintID)
         {
