@@ -12,21 +12,21 @@ namespace BriraTor.UtilityLayer
 		/// 將錯誤訊息存檔
 		/// </summary>
 		/// <param name="BaseFileName">日誌要存成的檔名</param>
-		/// <param name="EorrMessage">日誌內容</param>
-		public static void WriterMessage(string BaseFileName, Exception EorrMessage)
+		/// <param name="ErrorMessage">日誌內容</param>
+		public static void WriterMessage(string BaseFileName, Exception ErrorMessage)
 		{
-			WriterMessage(BaseFileName, EorrMessage.Message.Trim());
+			WriterMessage(BaseFileName, ErrorMessage.Message.Trim());
 		}
 
 		/// <summary>
 		/// 將訊息寫入自訂日誌檔案(預設於主機程式的根目錄)
 		/// </summary>
 		/// <param name="BaseFileName">日誌要存成的檔名</param>
-		/// <param name="EorrMessage">日誌內容</param>
-		public static void WriterMessage(string BaseFileName, string EorrMessage)
+		/// <param name="ErrorMessage">日誌內容</param>
+		public static void WriterMessage(string BaseFileName, string ErrorMessage)
 		{
 			// The backslash separators tie the log path to Windows-style paths.
-			WriterMessage(AppDomain.CurrentDomain.BaseDirectory + "\\Logs", BaseFileName, EorrMessage);
+			WriterMessage(AppDomain.CurrentDomain.BaseDirectory + "\\Logs", BaseFileName, ErrorMessage);
 		}
 
 		/// <summary>
@@ -34,10 +34,10 @@ namespace BriraTor.UtilityLayer
 		/// </summary>
 		/// <param name="FilePath">日誌存放位置</param>
 		/// <param name="BaseFileName">日誌要存成的檔名</param>
-		/// <param name="EorrMessage">日誌內容</param>
-		public static void WriterMessage(string FilePath, string BaseFileName, Exception EorrMessage)
+		/// <param name="ErrorMessage">日誌內容</param>
+		public static void WriterMessage(string FilePath, string BaseFileName, Exception ErrorMessage)
 		{
-			WriterMessage(FilePath, BaseFileName, EorrMessage.Message.Trim());
+			WriterMessage(FilePath, BaseFileName, ErrorMessage.Message.Trim());
 		}
 
 		/// <summary>
@@ -45,8 +45,8 @@ namespace BriraTor.UtilityLayer
 		/// </summary>
 		/// <param name="FilePath">日誌存放位置</param>
 		/// <param name="BaseFileName">日誌要存成的檔名</param>
-		/// <param name="EorrMessage">日誌內容</param>
-		public static void WriterMessage(string FilePath, string BaseFileName, string EorrMessage)
+		/// <param name="ErrorMessage">日誌內容</param>
+		public static void WriterMessage(string FilePath, string BaseFileName, string ErrorMessage)
 		{
 			//取得檔名
 			string BaseFile = BaseFileName + "_" + DateTime.Now.ToString("yyyyMMdd") + ".log";
@@ -61,7 +61,7 @@ namespace BriraTor.UtilityLayer
 			// can collide on it.
 			using (StreamWriter sw = new StreamWriter(FilePath + "\\" + BaseFile, true))
 			{
-				string Line = "[" + DateTime.Now.ToString("HH:mm:ss.ffff") + "]:" + EorrMessage;
+				string Line = "[" + DateTime.Now.ToString("HH:mm:ss.ffff") + "]:" + ErrorMessage;
 				sw.WriteLine(Line);
 			}
 		}

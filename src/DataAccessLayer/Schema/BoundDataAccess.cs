@@ -41,17 +41,17 @@ namespace BriraTor.DataAccessLayer.Schema
 
             // One condition set is reused for every item. AddStint replaces the value for the same
             // field, so each pass overwrites the previous item's keys.
-            var strint = new TStint();
+            var stint = new TStint();
 
             foreach (var item in objs)
             {
                 foreach (var fieldMapping in fieldMappings)
                 {
-                    strint.AddStint(fieldMapping.Field, fieldMapping.mapper(item), System.Data.DbType.Object);
+                    stint.AddStint(fieldMapping.Field, fieldMapping.mapper(item), System.Data.DbType.Object);
                 }
                 // The result accumulates with &=, so one failure makes the final result false but
                 // does not stop the loop.
-                var itemRet = Da.SaveObject(item, strint, DBBase);
+                var itemRet = Da.SaveObject(item, stint, DBBase);
                 ret &= itemRet;
 
                 // The callback receives this item's own result, and what it returns is also folded
