@@ -371,8 +371,7 @@ namespace BriraTor
 				// Null text gives an empty array rather than null.
 				return new byte[0];
 			}
-			char[] raw = text.ToCharArray();
-			return encoding.GetBytes(raw);
+			return encoding.GetBytes(text);
 		}
 		#endregion
 	}

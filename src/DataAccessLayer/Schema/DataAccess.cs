@@ -131,9 +131,7 @@ namespace BriraTor.DataAccessLayer.Schema
             AddConds(SqlBuilder, stint);
             DBBase.SelectText = SqlBuilder.GetSelectSqlText("");
             SetParameter(DBBase, stint);
-            IDataBase.ExtractFromReader extractFromReader = new IDataBase.ExtractFromReader(ExtractObjectFromReader);
-            var ret = (System.Collections.ObjectModel.Collection<TObject>)DBBase.GetDataReader(extractFromReader);
-            
+            var ret = (System.Collections.ObjectModel.Collection<TObject>)DBBase.GetDataReader(ExtractObjectFromReader);
 
             // No match returns default, which is null for a reference type.
             if (ret == null || ret.Count<1) return default;
@@ -149,12 +147,8 @@ namespace BriraTor.DataAccessLayer.Schema
             AddOrderField(SqlBuilder);
             DBBase.SelectText = SqlBuilder.GetSelectSqlText("");
             SetParameter(DBBase, stint);
-            IDataBase.ExtractFromReader extractFromReader = new IDataBase.ExtractFromReader(ExtractObjectFromReader);
 
-            var ret = (System.Collections.ObjectModel.Collection<TObject>)DBBase.GetDataReader(extractFromReader);
-                       
-
-            return ret;
+            return (System.Collections.ObjectModel.Collection<TObject>)DBBase.GetDataReader(ExtractObjectFromReader);
         }
 
         /// <summary>
